@@ -37,12 +37,11 @@ namespace HaploblockAggregator.Core
             {
                 _log.WriteLog("Errors occured while generating the output files!");
                 _log.WriteLog("Errors message: " + exc.Message);
-                // Rethrowing with "throw exc" resets the exception's stack trace.
-                throw exc;
+                throw;
             }
             finally
             {
-                string logFileName = Path.Combine(settings.OutputFolder, "Log.txt");
+                string logFileName = Path.Combine(settings.OutputFolder ?? string.Empty, "Log.txt");
                 _fileLogger.WriteToFile(logFileName);
             }
         }

@@ -26,9 +26,8 @@ namespace HaploblockAggregator.Core.Utils
 
         public FileLogger()
         {
-            // RelativeSearchPath is appended as is and may be null, which then adds nothing to the
-            // base directory.
-            _baseDir = AppDomain.CurrentDomain.BaseDirectory + AppDomain.CurrentDomain.RelativeSearchPath;
+            // RelativeSearchPath may be null, which then adds nothing to the base directory.
+            _baseDir = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, AppDomain.CurrentDomain.RelativeSearchPath ?? string.Empty);
             _logFilename = "log.txt";
             _stringBuilder = new StringBuilder();
         }
@@ -56,7 +55,7 @@ namespace HaploblockAggregator.Core.Utils
         {
             try
             {
-                using (var sw = new StreamWriter(!string.IsNullOrEmpty(logFilename) ? logFilename : _baseDir + _logFilename, false))
+                using (var sw = new StreamWriter(!string.IsNullOrEmpty(logFilename) ? logFilename : Path.Combine(_baseDir, _logFilename), false))
                 {
                     sw.Write(_stringBuilder.ToString());
                     sw.Close();
